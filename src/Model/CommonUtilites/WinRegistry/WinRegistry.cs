@@ -11,7 +11,7 @@ namespace SyviTec.Model.CommonUtilites.WinRegistry
     /// Paths take the form "HKLM\SOFTWARE\X". The first segment selects the hive, with short or
     /// long names, case-insensitive. An unknown first segment falls back to HKEY_CURRENT_USER.
     /// </summary>
-    public class WinRegistry : IWinRegistry
+    public partial class WinRegistry : IWinRegistry
     {
         private readonly IFileSystemUtils _fileSystemUtils;
         private readonly IProcessRunUtils _processRunUtils;
