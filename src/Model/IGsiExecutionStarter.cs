@@ -5,7 +5,7 @@
  */
 using System;
 using SyviTec.Model.EventsSystem.EventArgs;
-using SyviTec.Model.Exceptions;
+using AggregateException = SyviTec.Model.Exceptions.AggregateException;
 
 namespace SyviTec.Model
 {

@@ -6,7 +6,7 @@ using SyviTec.Model.CommonInterfaces;
 using SyviTec.Model.CommonUtilites.Logging;
 using SyviTec.Model.Exceptions;
 using SyviTec.Model.EventsSystem.EventArgs;
-using ICancelProvider = SyviTec.GsiModulesBase.ICancelProvider;
+using ICancelProvider = SyviTec.Model.ICancelProvider;
 
 namespace SyviTec.Model
 {

@@ -10,28 +10,6 @@ namespace SyviTec.Model.CommonUtilites
     using CommonUtilites.Logging;
     using StandardClassesExtensions;
 
-    public interface IFileSystemUtils
-    {
-        void ForceDeleteDirectoryContent(DirectoryInfo directory);
-        void ForceDeleteDirectory(DirectoryInfo directory);
-        bool TryDeleteDirectory(string path);
-        bool TryDeleteDirectoryContent(string path);
-        void TryDeleteFile(string file); 
-        void SetFullAccessRightsForEveryone(string dirrectoryPath);
-        IEnumerable<string> GetFilesByPattern(string pattern, SearchOption searchOption = SearchOption.TopDirectoryOnly);
-        bool IsNtfs(string directoryPath);
-        IEnumerable<string> SearchSubLevelFolders(string baseFolder, string folderPattern, uint subLevel);
-        void DeleteFileIfExists(string fileName);
-        void TestFileAccessibleForWrite(string filePath);
-        void CopyFile(string from, string to);
-        void MoveFile(string from, string to);
-        bool IsDirectoryExists(string directoryPath);
-        IEnumerable<string> GetFilesInDirectoryWithMask(string directory, string mask, SearchOption searchOption);
-        DirectoryInfo CreateDirectory(string path);
-        void SetFileHidden(FileSystemInfo fileSystem);
-        bool IsFileExists(string filePath);
-    }
-
     internal class FileSystemUtils: IFileSystemUtils
     {
         private const int MaxAttemptToDeleteFileCount = 5;

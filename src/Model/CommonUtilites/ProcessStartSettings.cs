@@ -13,14 +13,16 @@ namespace SyviTec.Model.CommonUtilites
         public readonly TimeSpan waitTimeout;
         public readonly string workingDirectory;
         public readonly bool checkZeroExitCode;
+        public readonly bool allowTryInputCreds;
 
-        public ProcessStartSettings(string executableFileName, string arguments, string workingDirectory, TimeSpan waitTimeout, bool checkZeroExitCode = false)
+        public ProcessStartSettings(string executableFileName, string arguments, string workingDirectory, TimeSpan waitTimeout, bool checkZeroExitCode = false, bool allowTryInputCreds = false)
         {
             programPath = executableFileName;
             this.arguments = arguments;
             this.workingDirectory = workingDirectory;
             this.waitTimeout = waitTimeout;
             this.checkZeroExitCode = checkZeroExitCode;
+            this.allowTryInputCreds = allowTryInputCreds;
         }
     }
 }

@@ -54,8 +54,8 @@ namespace SyviTec.Model.Modules.IncompatiblesDetecting
             // Stops on cancellation or after the 15-minute timeout; in either case no report is
             // moved.
             var executionResult = _processRunUtils.StartProcessAndWaitForExit(processInfo,
-                isCancellationRequestHandler: () => IsCancelRequested,
-                timeout: _maxExecutionTimeout);
+                cancelWaitProvider: () => IsCancelRequested,
+                timeLimit: _maxExecutionTimeout);
 
             if (executionResult)
             {

@@ -42,22 +42,22 @@ namespace SyviTec.Model.Modules.NetworkDiagnostic
             var requests = new[]
             {
                 new CommandOutputRequestHelper(_logger, _processRunUtils, "tracert", "activation-server.example",
-                    initialOutput: "The tracert command to activation server result:", encoding: oemEnc),
+                    header: "The tracert command to activation server result:", encoding: oemEnc),
                 new CommandOutputRequestHelper(_logger, _processRunUtils, "tracert", "update-source.example",
-                    initialOutput: "The tracert command to Daldario Public update source result:", encoding: oemEnc),
+                    header: "The tracert command to Daldario Public update source result:", encoding: oemEnc),
                 new CommandOutputRequestHelper(_logger, _processRunUtils, "ipconfig", "/all", 
-                    initialOutput: "The ipconfig /all command result:", encoding: oemEnc),
+                    header: "The ipconfig /all command result:", encoding: oemEnc),
                 new CommandOutputRequestHelper(_logger, _processRunUtils, "netsh", "interface ipv4 show route", 
-                    initialOutput: "ipv4 route table:", encoding: oemEnc),
+                    header: "ipv4 route table:", encoding: oemEnc),
                 new CommandOutputRequestHelper(_logger, _processRunUtils, "netsh", "interface ipv6 show route", 
-                    initialOutput: "ipv6 route table:", encoding: oemEnc),
+                    header: "ipv6 route table:", encoding: oemEnc),
 
                 new CommandOutputRequestHelper(_logger, _processRunUtils, "netsh", "interface ipv4 show subinterface", 
-                    initialOutput: "ipv4 subinterface:", encoding: oemEnc),
+                    header: "ipv4 subinterface:", encoding: oemEnc),
                 new CommandOutputRequestHelper(_logger, _processRunUtils, "netsh", "interface ipv6 show subinterface", 
-                    initialOutput: "ipv6 subinterface:", encoding: oemEnc),
+                    header: "ipv6 subinterface:", encoding: oemEnc),
                 new CommandOutputRequestHelper(_logger, _processRunUtils, "netsh", $@"wfp show state file = ""{tempFile}""", 
-                    resultFile: tempFile, initialOutput: "wfp filters:"),
+                    contentFile: tempFile, header: "wfp filters:"),
             };
 
             // All command outputs are appended to the single module log file.
