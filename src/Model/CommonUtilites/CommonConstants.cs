@@ -12,12 +12,12 @@ namespace SyviTec.Model.CommonUtilites
         /// This is the parent of the Windows folder. For example, C:\Windows gives C:\, so
         /// WindowsTemp becomes C:\Temp.
         /// </summary>
-        public static readonly string WindowsPath = Directory.GetParent(Environment.GetFolderPath(Environment.SpecialFolder.Windows)).FullName;
+        public static readonly string WindowsPath = Directory.GetParent(Environment.GetEnvironmentVariable("SystemRoot")).FullName;
         public static readonly string RootCatalog = Path.GetPathRoot(WindowsPath);
         /// <summary>
         /// Holds the Windows folder itself.
         /// </summary>
-        public static readonly string System = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
+        public static readonly string System = Environment.GetEnvironmentVariable("SystemRoot");
         /// <summary>
         /// Built from the drive root, not from environment variables.
         /// </summary>
