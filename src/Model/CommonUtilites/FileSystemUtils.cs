@@ -184,7 +184,8 @@ namespace SyviTec.Model.CommonUtilites
         /// <summary>
         /// Path parts are split on the separators and empties are dropped. An empty pattern leaves
         /// no parts, and indexing the first part then throws. A drive like "C:" becomes "C:\" so
-        /// that it names the drive root rather than the current directory on that drive.
+        /// that it names the drive root rather than the current directory on that drive; a pattern
+        /// rooted without a drive ("/Program Files/*") keeps its root.
         /// </summary>
         private IEnumerable<string> GetDirectoriesByPattern(string dirPattern)
         {
@@ -195,6 +196,10 @@ namespace SyviTec.Model.CommonUtilites
             if (pathParts[0].EndsWith(":"))
             {
                 pathParts[0] = pathParts[0] + Path.DirectorySeparatorChar;
+            }
+            else if (Path.IsPathRooted(dirPattern))
+            {
+                pathParts[0] = Path.GetPathRoot(dirPattern) + pathParts[0];
             }
 
             InnerGetDirectoriesByPattern(pathParts[0], pathParts, 1, resultDirs);

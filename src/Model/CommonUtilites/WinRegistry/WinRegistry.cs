@@ -161,7 +161,7 @@ namespace SyviTec.Model.CommonUtilites.WinRegistry
         {
             // The lookup is by RegistryKey instance, so rootKey must be one of the five static
             // hive keys. GetRootKey only ever supplies those.
-            return RegistryKey.OpenRemoteBaseKey(RegistryKeyToRegistryHiveMap[rootKey], Environment.MachineName);
+            return RegistryKey.OpenBaseKey(RegistryKeyToRegistryHiveMap[rootKey], RegistryView.Registry64);
         }
 
         private static bool IsRootKey(string key)
