@@ -62,7 +62,7 @@ namespace SyviTec.Model.Modules.BrowsersFeaturesExtrctionModules.MozillaFirefox
             // comma inside a value splits that value into two parts.
             var prefsPart = prefsLine.After(JSPrefsStart).BeforeLast(")");
             var parts = prefsPart.Split(',');
-            if (parts.Length > 0)
+            if (parts.Length > 1)
             {
                 parsedValues = new KeyValuePair<string, string>(ExtractTextFromQuotes(parts[0]), ExtractTextFromQuotes(parts[1]));
                 return true;
