@@ -88,7 +88,8 @@ namespace SyviTec.Model.CommonUtilites.WinRegistry
             // Any old export is removed first, so the file present afterwards comes from this run.
             _fileSystemUtils.DeleteFileIfExists(destRegFilePath);
 
-            string args = string.Format("/e \"{0}\" \"{1}\"", destRegFilePath, registryPath);
+            // A trailing backslash before the closing quote would escape it, so it is dropped.
+            string args = string.Format("/e \"{0}\" \"{1}\"", destRegFilePath, registryPath.TrimEnd('\\'));
 
             // For WithoutRedirection the disabler is null, which using accepts, so nothing is
             // disabled.
