@@ -8,4 +8,4 @@ repo="$(cd "$here/../.." && pwd)"
 GSI_BIN="${GSI_BIN:-$repo/src/bin/Debug/net48}"
 
 mkdir -p "$GSI_BIN"
-gcc -shared -fPIC -O2 -Wall -o "$GSI_BIN/libgsiwinapi.so" "$here/gsiwinapi.c"
+gcc -shared -fPIC -O2 -Wall -o "$GSI_BIN/libgsiwinapi.so" "$here/gsiwinapi.c" -ldl

@@ -2,6 +2,7 @@
 
 #include <ctype.h>
 #include <dirent.h>
+#include <dlfcn.h>
 #include <errno.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -88,6 +89,94 @@ intptr_t SendMessage(void *hWnd, int msg, int wParam, int lParam)
     (void)wParam;
     (void)lParam;
     return 0;
+}
+
+/*
+ * GetWindowDC and ReleaseDC: under Mono's X11 Windows Forms a control's Handle is the X id of its
+ * client window, a child of the X window that holds the whole control with its non-client border.
+ * libgdiplus's GdipCreateFromHDC takes the "HDC" to be a GpGraphics whose X display and drawable it
+ * draws on. So the device context handed out is a GpGraphics made for that whole (parent) window on
+ * a display connection of our own (opened once). libX11 and libgdiplus are loaded on first use so the
+ * library needs neither at link time. Without a display, GetWindowDC returns NULL.
+ */
+typedef void *(*XOpenDisplayFunc)(const char *name);
+typedef int (*XFlushFunc)(void *display);
+typedef int (*XQueryTreeFunc)(void *display, unsigned long window, unsigned long *root,
+                              unsigned long *parent, unsigned long **children, unsigned int *count);
+typedef int (*XFreeFunc)(void *data);
+typedef int (*GdipCreateFromXDrawableFunc)(unsigned long drawable, void *display, void **graphics);
+typedef int (*GdipDeleteGraphicsFunc)(void *graphics);
+
+static void *_display;
+static XFlushFunc _xFlush;
+static XQueryTreeFunc _xQueryTree;
+static XFreeFunc _xFree;
+static GdipCreateFromXDrawableFunc _gdipCreateFromXDrawable;
+static GdipDeleteGraphicsFunc _gdipDeleteGraphics;
+
+static int OpenDisplay(void)
+{
+    if (_display != NULL)
+    {
+        return TRUE;
+    }
+
+    void *x11 = dlopen("libX11.so.6", RTLD_LAZY);
+    void *gdiplus = dlopen("libgdiplus.so.0", RTLD_LAZY);
+    if (x11 == NULL || gdiplus == NULL)
+    {
+        return FALSE;
+    }
+
+    XOpenDisplayFunc xOpenDisplay = (XOpenDisplayFunc)dlsym(x11, "XOpenDisplay");
+    _xFlush = (XFlushFunc)dlsym(x11, "XFlush");
+    _xQueryTree = (XQueryTreeFunc)dlsym(x11, "XQueryTree");
+    _xFree = (XFreeFunc)dlsym(x11, "XFree");
+    _gdipCreateFromXDrawable = (GdipCreateFromXDrawableFunc)dlsym(gdiplus, "GdipCreateFromXDrawable_linux");
+    _gdipDeleteGraphics = (GdipDeleteGraphicsFunc)dlsym(gdiplus, "GdipDeleteGraphics");
+    if (xOpenDisplay == NULL || _xFlush == NULL || _xQueryTree == NULL || _xFree == NULL
+        || _gdipCreateFromXDrawable == NULL || _gdipDeleteGraphics == NULL)
+    {
+        return FALSE;
+    }
+
+    _display = xOpenDisplay(NULL);
+    return _display != NULL;
+}
+
+void *GetWindowDC(void *hWnd)
+{
+    unsigned long root;
+    unsigned long parent;
+    unsigned long *children = NULL;
+    unsigned int count;
+    void *graphics = NULL;
+    if (!OpenDisplay() || !_xQueryTree(_display, (unsigned long)(uintptr_t)hWnd, &root, &parent, &children, &count))
+    {
+        return NULL;
+    }
+    if (children != NULL)
+    {
+        _xFree(children);
+    }
+    if (_gdipCreateFromXDrawable(parent, _display, &graphics) != 0)
+    {
+        return NULL;
+    }
+    return graphics;
+}
+
+int ReleaseDC(void *hWnd, void *hDC)
+{
+    (void)hWnd;
+    if (hDC == NULL)
+    {
+        return 0;
+    }
+
+    _gdipDeleteGraphics(hDC);
+    _xFlush(_display);
+    return 1;
 }
 
 /* Converts a NUL-terminated UTF-16 string (2-byte units, as CharSet.Unicode passes it) to UTF-8. */
