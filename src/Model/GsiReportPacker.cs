@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using SyviTec.Model.CommonUtilites;
 using SyviTec.Model.CommonUtilites.Logging;
 using SyviTec.Model.Exceptions;
@@ -137,8 +138,11 @@ namespace SyviTec.Model
         {
             foreach(var prohibitedTypePattern in _prohibitedFileTypesInArchive)
             {
+                // The extension is compared ignoring case, as Windows file masks do; Mono's are
+                // case-sensitive.
                 var files = _fileSystemUtils.GetFilesInDirectoryWithMask(reportsDirectory,
-                        prohibitedTypePattern, SearchOption.AllDirectories);
+                        "*", SearchOption.AllDirectories)
+                        .Where(file => file.EndsWith(prohibitedTypePattern.Substring(1), StringComparison.OrdinalIgnoreCase));
                 foreach(var file in files)
                 {
                     string newFileName = file + ".txt";
