@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Microsoft.Win32;
 using SyviTec;
 using Xunit;
 
@@ -213,74 +211,6 @@ namespace GSI.Tests
         {
             var entries = GsiRun.Modules("ApplicationDataJunctionPointsCollector");
             Assert.DoesNotContain(entries.Keys, name => name.StartsWith("Junction_ProgramData_"));
-        }
-    }
-
-    // Test-made registry values and files; Dispose removes the top key/folder made and restores values on existing keys.
-    internal sealed class TestInput : IDisposable
-    {
-        private static readonly Dictionary<string, RegistryKey> Hives = new Dictionary<string, RegistryKey>
-        {
-            { "HKLM", Registry.LocalMachine }, { "HKCU", Registry.CurrentUser }, { "HKCR", Registry.ClassesRoot }
-        };
-
-        private readonly List<Action> _undo = new List<Action>();
-
-        public void SetValue(string key, string name, object value)
-        {
-            var hive = Hives[key.Substring(0, 4)];
-            var path = key.Substring(5);
-            var parts = path.Split('\\');
-            var createdTop = Enumerable.Range(1, parts.Length).Select(i => string.Join("\\", parts, 0, i))
-                .FirstOrDefault(prefix => { using (var existing = hive.OpenSubKey(prefix)) return existing == null; });
-            using (var created = hive.CreateSubKey(path))
-            {
-                if (createdTop != null)
-                {
-                    _undo.Add(() => hive.DeleteSubKeyTree(createdTop, false));
-                }
-                else
-                {
-                    var old = created.GetValue(name, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
-                    var oldKind = old == null ? RegistryValueKind.Unknown : created.GetValueKind(name);
-                    _undo.Add(() =>
-                    {
-                        using (var restored = hive.OpenSubKey(path, true))
-                        {
-                            if (old == null)
-                                restored?.DeleteValue(name, false);
-                            else
-                                restored?.SetValue(name, old, oldKind);
-                        }
-                    });
-                }
-                created.SetValue(name, value);
-            }
-        }
-
-        public string WriteFile(string path, string text)
-        {
-            var createdTop = Path.GetDirectoryName(path);
-            while (!Directory.Exists(Path.GetDirectoryName(createdTop)))
-            {
-                createdTop = Path.GetDirectoryName(createdTop);
-            }
-            if (!Directory.Exists(createdTop))
-            {
-                _undo.Add(() => Directory.Delete(createdTop, true));
-            }
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, text);
-            _undo.Add(() => File.Delete(path));
-            return path;
-        }
-
-        public void Dispose()
-        {
-            for (var i = _undo.Count - 1; i >= 0; i--)
-            {
-                _undo[i]();
-            }
         }
     }
 }

@@ -58,9 +58,9 @@ namespace GSI.Tests
         [Fact]
         public void WindowsHotfixInstalledColectorWritesTheCountAndTheSortedHotfixIds()
         {
-            using (var input = new StandInInput())
+            using (var input = new TestInput())
             {
-                input.Write(Wmi + "/cimv2/Win32_QuickFixEngineering.txt",
+                input.WriteFile(Wmi + "/cimv2/Win32_QuickFixEngineering.txt",
                     "HotFixID    : KB9000002\r\nDescription : Update\r\n\r\nHotFixID    : KB9000001\r\nDescription : Security Update\r\n");
 
                 var lines = GsiRun.Modules("WindowsHotfixInstalledColector")["WindowsUpdateLog/windowshotfixes.txt"]
@@ -75,11 +75,11 @@ namespace GSI.Tests
         [InlineData("3", false)]
         public void WscRegistrationInfoCollectorWritesTheProductsExceptOnAServer(string productType, bool written)
         {
-            using (var input = new StandInInput())
+            using (var input = new TestInput())
             {
-                input.Write(Wmi + "/cimv2/Win32_OperatingSystem.txt", "Caption     : GSI T3 Windows\r\nProductType : " + productType + "\r\n");
-                input.Write(Wmi + "/SecurityCenter2/AntivirusProduct.txt", "displayName  : GSI T3 Antivirus\r\nproductState : 397568\r\n");
-                input.Write(Wmi + "/SecurityCenter2/FirewallProduct.txt", "displayName  : GSI T3 Firewall\r\nproductState : 266256\r\n");
+                input.WriteFile(Wmi + "/cimv2/Win32_OperatingSystem.txt", "Caption     : GSI T3 Windows\r\nProductType : " + productType + "\r\n");
+                input.WriteFile(Wmi + "/SecurityCenter2/AntivirusProduct.txt", "displayName  : GSI T3 Antivirus\r\nproductState : 397568\r\n");
+                input.WriteFile(Wmi + "/SecurityCenter2/FirewallProduct.txt", "displayName  : GSI T3 Firewall\r\nproductState : 266256\r\n");
 
                 var entries = GsiRun.Modules("WscRegistrationInfoCollector");
 

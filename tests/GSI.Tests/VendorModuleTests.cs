@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using Microsoft.Win32;
 using SyviTec;
 using Xunit;
 
@@ -41,9 +38,9 @@ namespace GSI.Tests
         [Fact]
         public void KlnagchkOutputCollectPutsTheAgentCheckLogIntoTheZip()
         {
-            using (var input = new StandInInput())
+            using (var input = new TestInput())
             {
-                input.Write(AgentFolder + "/klnagchk.ini", AgentSettings("t3-agent-version"));
+                input.WriteFile(AgentFolder + "/klnagchk.ini", AgentSettings("t3-agent-version"));
 
                 var entries = GsiRun.Modules("KlnagchkOutputCollect");
 
@@ -56,11 +53,11 @@ namespace GSI.Tests
         [Fact]
         public void KlnagchkOutputCollectAppendsTheX86AgentLogAfterABlankLine()
         {
-            using (var input = new StandInInput())
+            using (var input = new TestInput())
             {
-                input.Write(AgentFolder + "/klnagchk.ini", AgentSettings("t3-agent-version"));
-                input.Write("/Program Files (x86)/Daldario Lab/NetworkAgent/klnagchk.exe", File.ReadAllBytes(AgentFolder + "/klnagchk.exe"));
-                input.Write("/Program Files (x86)/Daldario Lab/NetworkAgent/klnagchk.ini", AgentSettings("t3-x86-agent-version"));
+                input.WriteFile(AgentFolder + "/klnagchk.ini", AgentSettings("t3-agent-version"));
+                input.WriteFile("/Program Files (x86)/Daldario Lab/NetworkAgent/klnagchk.exe", File.ReadAllBytes(AgentFolder + "/klnagchk.exe"));
+                input.WriteFile("/Program Files (x86)/Daldario Lab/NetworkAgent/klnagchk.ini", AgentSettings("t3-x86-agent-version"));
 
                 var log = GsiRun.Modules("KlnagchkOutputCollect")["klnagchk_" + Environment.MachineName + ".txt"];
 
@@ -75,15 +72,12 @@ namespace GSI.Tests
         public void IncompatiblesDetectorReportsInstalledSoftwareNamedInTheList()
         {
             const string product = "GSI T3 Incompatible Product";
-            using (var input = new StandInInput())
+            using (var input = new TestInput())
             {
                 var list = Path.Combine(GsiFolder, "un_s_list.txt");
-                input.Write(list, File.ReadAllText(list) + "\n" + product + "\n");
-                using (var key = input.CreateKey(Registry.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\GsiT3Product"))
-                {
-                    key.SetValue("DisplayName", product);
-                    key.SetValue("DisplayVersion", "1.2.3");
-                }
+                input.WriteFile(list, File.ReadAllText(list) + "\n" + product + "\n");
+                input.SetValue(@"HKLM\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\GsiT3Product", "DisplayName", product);
+                input.SetValue(@"HKLM\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\GsiT3Product", "DisplayVersion", "1.2.3");
 
                 var entries = GsiRun.Modules("IncompatiblesDetector");
 
@@ -101,9 +95,9 @@ namespace GSI.Tests
         [InlineData("ScanMyComputerReport", "Avp Task Report/ScanReport_Daldario Anti-Virus.txt", "t3-scan-report")]
         public void AvpComModulesWriteTheProductDataOfEveryProfile(string module, string entry, params string[] expected)
         {
-            using (var input = new StandInInput())
+            using (var input = new TestInput())
             {
-                input.Write(AvpFolder + "/avp_settings.ini", AvpSettings);
+                input.WriteFile(AvpFolder + "/avp_settings.ini", AvpSettings);
 
                 var entries = GsiRun.Modules(module);
 
@@ -131,80 +125,6 @@ namespace GSI.Tests
         private static string AgentSettings(string version)
         {
             return "AgentVersion=" + version + "\nServerAddress=ksc.gsi-test.invalid\nServerPort=14000\nServerSslPort=13000\nUseSsl=yes\nConnectTimeoutSeconds=1\n";
-        }
-    }
-
-    /// <summary>
-    /// Input files and registry keys a test puts in place; Dispose restores the files' earlier
-    /// content and removes every file, folder and key that did not exist before.
-    /// </summary>
-    internal sealed class StandInInput : IDisposable
-    {
-        private readonly List<KeyValuePair<string, byte[]>> _files = new List<KeyValuePair<string, byte[]>>();
-        private readonly List<string> _folders = new List<string>();
-        private readonly List<KeyValuePair<RegistryKey, string>> _keys = new List<KeyValuePair<RegistryKey, string>>();
-
-        public void Write(string path, string content)
-        {
-            Write(path, new System.Text.UTF8Encoding(false).GetBytes(content));
-        }
-
-        public void Write(string path, byte[] content)
-        {
-            var folder = Path.GetDirectoryName(path);
-            var topMissing = folder;
-            while (!Directory.Exists(Path.GetDirectoryName(topMissing)))
-            {
-                topMissing = Path.GetDirectoryName(topMissing);
-            }
-            if (!Directory.Exists(folder))
-            {
-                _folders.Add(topMissing);
-                Directory.CreateDirectory(folder);
-            }
-            _files.Add(new KeyValuePair<string, byte[]>(path, File.Exists(path) ? File.ReadAllBytes(path) : null));
-            File.WriteAllBytes(path, content);
-        }
-
-        public RegistryKey CreateKey(RegistryKey hive, string path)
-        {
-            var names = path.Split('\\');
-            for (var depth = 1; depth <= names.Length; depth++)
-            {
-                var prefix = string.Join("\\", names.Take(depth));
-                using (var existing = hive.OpenSubKey(prefix))
-                {
-                    if (existing == null)
-                    {
-                        _keys.Add(new KeyValuePair<RegistryKey, string>(hive, prefix));
-                        break;
-                    }
-                }
-            }
-            return hive.CreateSubKey(path);
-        }
-
-        public void Dispose()
-        {
-            foreach (var file in Enumerable.Reverse(_files))
-            {
-                if (file.Value == null)
-                {
-                    File.Delete(file.Key);
-                }
-                else
-                {
-                    File.WriteAllBytes(file.Key, file.Value);
-                }
-            }
-            foreach (var folder in _folders.Where(Directory.Exists))
-            {
-                Directory.Delete(folder, recursive: true);
-            }
-            foreach (var key in _keys)
-            {
-                key.Key.DeleteSubKeyTree(key.Value, throwOnMissingSubKey: false);
-            }
         }
     }
 }
