@@ -1,3 +1,6 @@
+/*
+ * Writes a registry tree image out as registry editor text, into memory or to a file.
+ */
 namespace SyviTec.RegistryImages
 {
     public interface IRegistryTreeImageExporter

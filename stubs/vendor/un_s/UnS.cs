@@ -54,8 +54,8 @@ namespace SyviTec.Stubs.Vendor
 
         /// <summary>
         /// A listed name matches an installed name that equals it, or that starts with it followed
-        /// by a character other than a letter or digit ("clamav" matches "clamav-daemon" and
-        /// "ClamAV 1.0", not "libclamav11"). Case is ignored.
+        /// by a character other than a letter or digit ("nimbusav" matches "nimbusav-daemon" and
+        /// "NimbusAV 1.0", not "libnimbusav11"). Case is ignored.
         /// </summary>
         private static bool Matches(string installedName, string listedName)
         {

@@ -1,11 +1,12 @@
+/*
+ * Registry access by full path such as "HKLM\SOFTWARE\X": key and value checks, value reads,
+ * subkey listing and export of a key to a .reg file, each through a chosen WOW64 view.
+ */
 using System.Collections.Generic;
 using Microsoft.Win32;
 
 namespace SyviTec.Model.CommonUtilites.WinRegistry
 {
-    /// <summary>
-    /// Registry access by full path such as "HKLM\SOFTWARE\X"; see WinRegistry.
-    /// </summary>
     public interface IWinRegistry
     {
         bool KeyExists(string subKeyName, Wow3264Redirection redirection);

@@ -5,9 +5,9 @@ using System;
 
 namespace SyviTec.Model.CommonUtilites.WinApi.Enums
 {
-    [Flags]
-    public enum EventExportLogFlags : uint
-    {
-        ChannelPath = 1
-    }
+	[Flags]
+	public enum EventExportLogFlags : uint
+	{
+		ChannelPath = 1
+	}
 }
