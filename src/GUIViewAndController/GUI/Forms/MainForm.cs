@@ -527,6 +527,7 @@ namespace SyviTec.GUIViewAndController.GUI.Forms
             if (saveReportFileDialog.ShowDialog() == DialogResult.OK)
             {
                 txtReportFilePath.Text = saveReportFileDialog.FileName;
+                txtReportFilePath.DataBindings["Text"].WriteValue();
             }
         }
 
