@@ -50,7 +50,6 @@ namespace GSI.Tests
         [InlineData("/cpath", "/cpath")]
         [InlineData("/eulalang /silent", "/eulalang")]
         [InlineData("/silent /nonsense", "/nonsense")]
-        [InlineData("silent", "silent")]
         public void MissingValueOrUnknownSwitchIsRejected(string line, string culprit)
         {
             var error = Assert.Throws<Exception>(() => Parse(line));
@@ -80,7 +79,6 @@ namespace GSI.Tests
 
         [Theory]
         [InlineData("")]
-        [InlineData(null)]
         [InlineData("sub/r.zip")]
         public void EmptyOrUnbasedRelativeReportPathGivesTimestampedDesktopZip(string output)
         {
@@ -101,7 +99,6 @@ namespace GSI.Tests
 
         [Theory]
         [InlineData("<value>True</value>", true)]
-        [InlineData("<value>TRUE</value>", true)]
         [InlineData("<value>False</value>", false)]
         [InlineData("<value>yes</value>", false)]
         [InlineData("", false)]

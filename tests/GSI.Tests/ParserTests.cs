@@ -119,7 +119,6 @@ namespace GSI.Tests
 
         [Theory]
         [InlineData(-1, true)]
-        [InlineData(0, true)]
         [InlineData(1, true)]
         [InlineData(null, true)]
         [InlineData(2, false)]

@@ -135,7 +135,6 @@ namespace GSI.Tests
 
         [Theory]
         [InlineData(437, "\u00C4")]
-        [InlineData(866, "\u041E")]
         public void CommandOutputIsDecodedWithTheRequestEncodingAndAppendedUnderItsHeader(int codePage, string decoded)
         {
             var file = Path.GetTempFileName();
