@@ -47,7 +47,12 @@ namespace SyviTec.Model
 
                 try
                 {
-                    _fileSystemUtils.SetFullAccessRightsForEveryone(curDir);
+                    // The DLL cache holds programs that GSI starts, so only the report folder is
+                    // opened to every account.
+                    if(curDir == TempPath)
+                    {
+                        _fileSystemUtils.SetFullAccessRightsForEveryone(curDir);
+                    }
                 }
                 catch(Exception ex)
                 {

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using SyviTec;
+using SyviTec.Model.CommonUtilites.WinRegistry;
 using Xunit;
 
 namespace GSI.Tests
@@ -87,6 +88,30 @@ namespace GSI.Tests
                 input.SetValue(@"HKLM\Software\DaldarioLab\GsiTestT2Data\Data", "ProductHotfix", "HF-T2-DATA");
                 var text = GsiRun.Modules("ProductInfoCollector")[$"KL_Version_Hotfix_{Environment.MachineName}.txt"];
                 Assert.Contains("ProductName:GSI T2 data product\nProductHotfix:HF-T2-DATA\n", text);
+            }
+        }
+
+        [Fact]
+        public void RegistryReadsOfAMissingKeyGiveTheDefaultNullOrNoSubkeys()
+        {
+            var registry = GsiRun.CreateResolver().Resolve<IWinRegistry>();
+            const string missing = @"HKCU\Software\GsiTestT2Missing";
+
+            Assert.Equal("default", registry.GetValue(missing, "Name", "default"));
+            Assert.Null(registry.GetValue(missing, "Name"));
+            Assert.Empty(registry.GetSubKeys(missing));
+        }
+
+        [Fact]
+        public void RegistryKeyPathsOfEachCallHoldOnlyThatKeyAndItsSubkeys()
+        {
+            using (var input = new TestInput())
+            {
+                input.SetValue(@"HKCU\Software\GsiTestT2Tree\Sub", "Name", TestValue);
+                input.SetValue(@"HKCU\Software\GsiTestT2Other", "Name", TestValue);
+
+                Assert.Equal(2, WinRegistry.GetAllRegistryKeyPaths(@"HKCU\Software\GsiTestT2Tree").Count());
+                Assert.Single(WinRegistry.GetAllRegistryKeyPaths(@"HKCU\Software\GsiTestT2Other"));
             }
         }
 

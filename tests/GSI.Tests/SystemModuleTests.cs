@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using SyviTec.Model.CommonUtilites;
 using SyviTec.Model.CommonUtilites.Logging;
 using Xunit;
@@ -113,8 +114,8 @@ namespace GSI.Tests
 
                 var entries = GsiRun.Modules("WinEvtCollector");
 
-                Assert.Contains("t3 application message", entries["Eventlogs/Application.evt"]);
-                Assert.Contains("t3 daldario message", entries["Eventlogs/" + daldarioLog + ".evt"]);
+                Assert.Contains("t3 application message", entries["Eventlogs/Application.evtx"]);
+                Assert.Contains("t3 daldario message", entries["Eventlogs/" + daldarioLog + ".evtx"]);
             }
             finally
             {
@@ -174,6 +175,32 @@ namespace GSI.Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void CommandOutputRunsInTheRequestsWorkingDirectory()
+        {
+            var resolver = GsiRun.CreateResolver();
+            var request = new CommandOutputRequestHelper(resolver.Resolve<ILogger>(), resolver.Resolve<IProcessRunUtils>(),
+                "pwd", workingDirectory: "/usr/share", encoding: Encoding.UTF8);
+
+            request.MakeRequest();
+
+            Assert.Equal("/usr/share\n", request.Content);
+        }
+
+        [Fact]
+        public void ProgramOutputIsReadWhileTheProgramFillsItsErrorStream()
+        {
+            var processRunUtils = GsiRun.CreateResolver().Resolve<IProcessRunUtils>();
+            var settings = new ProcessStartSettings("sh", "-c \"head -c 200000 /dev/zero >&2; echo t3-output\"", null, TimeSpan.FromSeconds(30));
+
+            string output = null;
+            var reader = new Thread(() => output = processRunUtils.GetProgramOutput(settings, Encoding.UTF8)) { IsBackground = true };
+            reader.Start();
+
+            Assert.True(reader.Join(TimeSpan.FromSeconds(30)), "The program output was not read");
+            Assert.Equal("t3-output\n", output);
         }
 
         [Theory]

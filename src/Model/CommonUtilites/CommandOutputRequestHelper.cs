@@ -66,9 +66,7 @@ namespace SyviTec.Model.CommonUtilites
 
             try
             {
-                // Any working directory passed to the constructor is not used; the process always
-                // starts with an empty working directory.
-                var processStartSettings = new ProcessStartSettings(Command, Arguments, String.Empty, commandExcecutionTimeout.Value);
+                var processStartSettings = new ProcessStartSettings(Command, Arguments, WorkingDirectory, commandExcecutionTimeout.Value);
                 
                 if (ContentFile == null)
                 {

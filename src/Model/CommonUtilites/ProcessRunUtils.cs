@@ -61,11 +61,12 @@ namespace SyviTec.Model.CommonUtilites
                     throw new Exception("Can't start process '" + procAndArgs + @"'. err: '" + ex.Message + @"'", ex);
                 }
 
-                // ReadToEnd returns only when the process closes its stdout, and stderr is read
-                // after that. So the timeout below starts counting only once both streams have
-                // ended.
+                // Stderr is read on its own task while stdout is read, so a child that fills the
+                // stderr pipe cannot block before closing stdout. The timeout below starts
+                // counting only once both streams have ended.
+                var errorReader = process.StandardError.ReadToEndAsync();
                 string output = process.StandardOutput.ReadToEnd();
-                string error = process.StandardError.ReadToEnd();
+                string error = errorReader.Result;
 
                 // The timeout is cast to int milliseconds. For example, one minute gives 60000.
                 if (!process.WaitForExit((int)processStartSettings.waitTimeout.TotalMilliseconds))
@@ -229,6 +230,9 @@ namespace SyviTec.Model.CommonUtilites
 
                     throw new TimeoutException("WaitForExit timeout has ran out.");
                 }
+                // The timed wait does not wait for the output events; this one returns once both
+                // streams have ended, so the collected output is complete.
+                process.WaitForExit();
 
                 // A non-zero exit code either throws or is logged as a warning together with the
                 // trimmed output.

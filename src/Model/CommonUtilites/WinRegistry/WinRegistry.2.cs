@@ -8,7 +8,7 @@ namespace SyviTec.Model.CommonUtilites.WinRegistry
         {
             using (var key = OpenKey(keyName, redirection))
             {
-                return key.GetValue(valueName);
+                return key == null ? null : key.GetValue(valueName);
             }
         }
     }

@@ -28,7 +28,10 @@ namespace SyviTec.Model.CommonUtilites.WinRegistry
         {
             var rootKey = GetRootKey(subKeyName, redirection);
             var path = GetSubKeyPath(subKeyName);
-            return rootKey.OpenSubKey(path) != null;
+            using (var key = rootKey.OpenSubKey(path))
+            {
+                return key != null;
+            }
         }
 
         public bool KeyExists(string subKeyName)
@@ -38,11 +41,10 @@ namespace SyviTec.Model.CommonUtilites.WinRegistry
 
         public  object GetValue(string keyName, string valueName, object defaultValue, Wow3264Redirection redirection = Wow3264Redirection.WithRedirection)
         {
-
-            // The key must exist, because OpenKey returns null for a missing key.
+            // OpenKey returns null for a missing key, which gives the default value.
             using (var key = OpenKey(keyName, redirection))
             {
-                return key.GetValue(valueName, defaultValue);
+                return key == null ? defaultValue : key.GetValue(valueName, defaultValue);
             }
         }
 
@@ -50,13 +52,13 @@ namespace SyviTec.Model.CommonUtilites.WinRegistry
         {
             using (var key = OpenKey(keyName, redirection))
             {
-                return key.GetValueNames();
+                return key == null ? new string[] {} : key.GetValueNames();
             }
         }
 
         public  bool ValueExists(string keyName, string valueName, Wow3264Redirection redirection = Wow3264Redirection.WithRedirection)
         {
-            if(!KeyExists(keyName))
+            if(!KeyExists(keyName, redirection))
                 return false;
             return GetValueNames(keyName, redirection).Any(vn => vn == valueName);
         }
@@ -65,7 +67,7 @@ namespace SyviTec.Model.CommonUtilites.WinRegistry
         {
             using (var key = OpenKey(path, redirection))
             {
-                return key.GetValueKind(valueName);
+                return key == null ? RegistryValueKind.None : key.GetValueKind(valueName);
             }
         }
 
@@ -73,7 +75,7 @@ namespace SyviTec.Model.CommonUtilites.WinRegistry
         {
             using (var key = OpenKey(path, redirection))
             {
-                return key.GetSubKeyNames();
+                return key == null ? new string[] {} : key.GetSubKeyNames();
             }
         }
 
@@ -91,7 +93,7 @@ namespace SyviTec.Model.CommonUtilites.WinRegistry
             // A trailing backslash before the closing quote would escape it, so it is dropped.
             string args = string.Format("/e \"{0}\" \"{1}\"", destRegFilePath, registryPath.TrimEnd('\\'));
 
-            // For WithoutRedirection the disabler is null, which using accepts, so nothing is
+            // For WithRedirection the disabler is null, which using accepts, so nothing is
             // disabled.
             using (CreateWow64redirectionDisabler(redirection))
             {
@@ -104,26 +106,26 @@ namespace SyviTec.Model.CommonUtilites.WinRegistry
         /// <summary>
         /// Recursively collects the full names of the key and all subkeys. WithRedirection opens
         /// the path under HKEY_LOCAL_MACHINE whatever its prefix, while recursion always uses
-        /// WithoutRedirection. Results accumulate in the shared static list, which nothing here
-        /// clears, so a later call also returns earlier paths.
+        /// WithoutRedirection. Each call collects its own list.
         /// </summary>
         public static IEnumerable<string> GetAllRegistryKeyPaths(string root, Wow3264Redirection redirection = Wow3264Redirection.WithoutRedirection)
         {
             string path = GetSubKeyPath(root);
             RegistryKey key = redirection == Wow3264Redirection.WithoutRedirection
-                                  ? OpenKey(root, redirection, true)
+                                  ? OpenKey(root, redirection)
                                   : Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path);
 
             if (key != null)
             {
-                RegistryKeysList.Add(key.Name);
+                var registryKeysList = new List<string> { key.Name };
                 var directories = key.GetSubKeyNames();
+                key.Close();
 
                 foreach (var rk in directories)
                 {
-                    GetAllRegistryKeyPaths(root + "\\" + rk, Wow3264Redirection.WithoutRedirection);
+                    registryKeysList.AddRange(GetAllRegistryKeyPaths(root + "\\" + rk, Wow3264Redirection.WithoutRedirection));
                 }
-                return RegistryKeysList;
+                return registryKeysList;
             }
             return new string[] {};
         }
@@ -180,11 +182,9 @@ namespace SyviTec.Model.CommonUtilites.WinRegistry
             return RegistryKeysMap.ContainsKey(registryBranchName) ? RegistryKeysMap[registryBranchName] : null;
         }
 
-        private static readonly List<string> RegistryKeysList = new List<string>();
-
         private static IDisposable CreateWow64redirectionDisabler(Wow3264Redirection redirection)
         {
-            return redirection == Wow3264Redirection.WithRedirection ? new Wow64FsRedirectionDisabler() : null;
+            return redirection == Wow3264Redirection.WithoutRedirection ? new Wow64FsRedirectionDisabler() : null;
         }
 
         /// <summary>

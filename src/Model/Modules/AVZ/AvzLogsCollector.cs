@@ -84,6 +84,7 @@ namespace SyviTec.Model.Modules.AVZ
                 {
                     process.Kill();
                 }
+                process.Dispose();
 
                 if (Directory.Exists(tempFolder))
                 {

@@ -44,7 +44,7 @@ namespace SyviTec.Model.Modules.AvpComModules
             // The remaining 80 percent is split evenly, e.g. 3 files give about 26.67 each;
             // decimal keeps the running total exact, so the last step reaches 100.
             decimal percentPart = 80m / avpComPaths.Count();
-            decimal progresValue = 0;
+            decimal progresValue = 20;
 
             foreach (var avpComFileName in avpComPaths)
             {

@@ -100,9 +100,12 @@ namespace SyviTec.Model.Modules.FilesProcessingModules.FilesCollectionModules
                 {
                     _logger.WriteLog("wmic executed with arguments \"{0}\".", cmdArg);
                     // Waits at most WmicQueryExecutionTimeout, which is 30 minutes or 1,800,000
-                    // ms. If the wait times out, the process is left running and no error is
-                    // logged.
-                    process.WaitForExit(Convert.ToInt32(WmicQueryExecutionTimeout.TotalMilliseconds));
+                    // ms. If the wait times out, the process is killed and no error is logged.
+                    if (!process.WaitForExit(Convert.ToInt32(WmicQueryExecutionTimeout.TotalMilliseconds)))
+                    {
+                        process.Kill();
+                    }
+                    process.Dispose();
                 }
             }
             catch (Exception e)
@@ -114,7 +117,7 @@ namespace SyviTec.Model.Modules.FilesProcessingModules.FilesCollectionModules
         }
 
         /// <summary>
-        /// Exports every event of the channel (query "*") to "&lt;name&gt;.evt". A false return and
+        /// Exports every event of the channel (query "*") to "&lt;name&gt;.evtx". A false return and
         /// a thrown exception are both logged, not rethrown.
         /// </summary>
         private void WetApiExprotEventLog(string eventLogFileName)
@@ -123,7 +126,7 @@ namespace SyviTec.Model.Modules.FilesProcessingModules.FilesCollectionModules
             {
                 _logger.WriteLog("Export eventlog by wevapi: {0}", eventLogFileName);
 
-                var exportPath = string.Format("{0}.evt", GetEventLogExportPath(eventLogFileName));
+                var exportPath = string.Format("{0}.evtx", GetEventLogExportPath(eventLogFileName));
 
                 // The ChannelPath flag makes the API read the name as a channel, such as "System",
                 // and not as a file path.
