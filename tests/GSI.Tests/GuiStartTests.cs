@@ -1,9 +1,11 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using SyviTec;
+using SyviTec.GUIViewAndController.GUI.Controls;
 using SyviTec.GUIViewAndController.GUI.Forms;
 using Xunit;
 
@@ -11,7 +13,8 @@ namespace GSI.Tests
 {
     /// <summary>
     /// Runs the GUI start (Program.Run, which calls RunGui) on an STA thread under Xvfb. A timer on
-    /// that thread answers the licence dialog and closes the main window once each has shown.
+    /// that thread answers the licence dialog and clicks the main window's close button once each
+    /// has shown; a control touched from another thread fails the start.
     /// </summary>
     public class GuiStartTests
     {
@@ -33,9 +36,23 @@ namespace GSI.Tests
             Assert.Null(_reportBoxText);
         }
 
+        [Fact]
+        public void ProgressBarFillsTheShareOfItsRangeAboveTheMinimum()
+        {
+            using (var bar = new ColorProgressBar(Color.Red) { Size = new Size(100, 10), BackgroundColor = Color.White, Minimum = 50, Maximum = 100, Value = 75 })
+            using (var bitmap = new Bitmap(100, 10))
+            {
+                bar.DrawToBitmap(bitmap, new Rectangle(0, 0, 100, 10));
+
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(25, 5).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(75, 5).ToArgb());
+            }
+        }
+
         private void RunGuiAnswering(string licenceButton)
         {
             Exception error = null;
+            Control.CheckForIllegalCrossThreadCalls = true;
             var thread = new Thread(() =>
             {
                 try
@@ -56,7 +73,9 @@ namespace GSI.Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
 
-            Assert.True(thread.Join(TimeSpan.FromSeconds(60)), "The GUI start did not end");
+            var ended = thread.Join(TimeSpan.FromSeconds(60));
+            Control.CheckForIllegalCrossThreadCalls = false;
+            Assert.True(ended, "The GUI start did not end");
             Assert.Null(error);
         }
 
@@ -71,10 +90,11 @@ namespace GSI.Tests
                     form.Controls.OfType<Panel>().SelectMany(panel => panel.Controls.OfType<Button>())
                         .Single(button => button.Text == licenceButton).PerformClick();
                 }
-                else if (form is MainForm)
+                else if (form is MainForm && _reportBoxText == null)
                 {
                     _reportBoxText = form.Controls.Find("txtReportFilePath", true).Single().Text;
-                    form.Close();
+                    typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(form.Controls.Find("btnAppClose", true).Single(), new object[] { new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
                 }
             }
         }

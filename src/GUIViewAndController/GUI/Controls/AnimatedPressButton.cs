@@ -233,8 +233,8 @@ namespace SyviTec.GUIViewAndController.GUI.Controls
 			base.OnMouseUp(mevent);
 			if (mevent.Button == MouseButtons.Left)
 			{
-				BackgroundImage = PressedImage;
-				ForeColor = PressedTextColor;
+				BackgroundImage = UnpushedImage;
+				ForeColor = UnpressedTextColor;
 				_controlState = ControlState.Unpressed;
 				Invalidate();
 			}
@@ -358,8 +358,11 @@ namespace SyviTec.GUIViewAndController.GUI.Controls
 		{
 			if (!string.IsNullOrEmpty(Text))
 			{
-				var format = new StringFormat { Alignment = TextAlign, LineAlignment = TextAlign };
-				g.DrawString(Text, Font, new SolidBrush(textColor), ClientRectangle, format);
+				using (var format = new StringFormat { Alignment = TextAlign, LineAlignment = TextAlign })
+				using (var textBrush = new SolidBrush(textColor))
+				{
+					g.DrawString(Text, Font, textBrush, ClientRectangle, format);
+				}
 			}
 		}
 

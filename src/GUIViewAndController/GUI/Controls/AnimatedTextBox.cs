@@ -222,6 +222,7 @@ namespace SyviTec.GUIViewAndController.GUI.Controls
 
 			var borderRectangle = new Rectangle(0, 0, Width - 1, Height - 1);
 			g.DrawRectangle(borderPen, borderRectangle);
+			borderPen.Dispose();
 		}
 
 		private void InitializeComponent()

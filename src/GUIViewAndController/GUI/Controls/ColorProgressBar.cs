@@ -261,9 +261,9 @@ namespace SyviTec.GUIViewAndController.GUI.Controls
 			e.Graphics.FillRectangle(backgroundBrush, ClientRectangle);
 			backgroundBrush.Dispose();
 
-			// An empty range or a zero value draws only the background and border. The range check
-			// also stops the division below from dividing by zero.
-			if (_maximum == _minimum || _value == 0)
+			// An empty range or a value at the minimum draws only the background and border. The
+			// range check also stops the division below from dividing by zero.
+			if (_maximum == _minimum || _value == _minimum)
 			{
 				DrawBorder(e.Graphics);
 				return;
@@ -271,7 +271,7 @@ namespace SyviTec.GUIViewAndController.GUI.Controls
 
 			// Multiplying before dividing keeps integer precision: Width 150 and value 50 on
 			// 0..100 give 150 * 50 / 100 = 75 pixels.
-			int fillWidth = Width * _value / (_maximum - _minimum);
+			int fillWidth = Width * (_value - _minimum) / (_maximum - _minimum);
 			// Small values can round down to nothing. Width 150 with value 1 on 0..200 gives 0, so
 			// only the border is drawn.
 			if (fillWidth == 0)
@@ -331,9 +331,12 @@ namespace SyviTec.GUIViewAndController.GUI.Controls
 
 			if (_fillStyle == FillStyles.Dashed)
 			{
-				for (int i = 1; i <= separatorCount; i++)
+				using (var separatorPen = new Pen(separatorColor, 1f))
 				{
-					e.Graphics.DrawLine(new Pen(separatorColor, 1f), separatorStep * i, 0, separatorStep * i, Height);
+					for (int i = 1; i <= separatorCount; i++)
+					{
+						e.Graphics.DrawLine(separatorPen, separatorStep * i, 0, separatorStep * i, Height);
+					}
 				}
 			}
 		}
@@ -344,7 +347,10 @@ namespace SyviTec.GUIViewAndController.GUI.Controls
 		protected void DrawBorder(Graphics g)
 		{
 			var borderRectangle = new Rectangle(0, 0, ClientRectangle.Width - 1, ClientRectangle.Height - 1);
-			g.DrawRectangle(new Pen(_borderColor, 1f), borderRectangle);
+			using (var borderPen = new Pen(_borderColor, 1f))
+			{
+				g.DrawRectangle(borderPen, borderRectangle);
+			}
 		}
 
 		protected override void Dispose(bool disposing)

@@ -18,6 +18,8 @@ namespace SyviTec.GUIViewAndController.GUI.Forms
                 components.Dispose();
             }
             base.Dispose(disposing);
+            System.Runtime.InteropServices.Marshal.FreeCoTaskMem(_fontMemoryPointer);
+            _fontMemoryPointer = System.IntPtr.Zero;
         }
 
         #region Windows Form Designer generated code

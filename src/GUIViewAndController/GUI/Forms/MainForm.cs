@@ -56,6 +56,11 @@ namespace SyviTec.GUIViewAndController.GUI.Forms
         private readonly PrivateFontCollection _privateFontCollection = new PrivateFontCollection();
 
         /// <summary>
+        /// The font's bytes, which must stay allocated while its fonts draw; freed in Dispose.
+        /// </summary>
+        private IntPtr _fontMemoryPointer;
+
+        /// <summary>
         /// Logger is using for logging all actions from this batch.
         /// </summary>
         private readonly ILogger _logger;
@@ -211,10 +216,11 @@ namespace SyviTec.GUIViewAndController.GUI.Forms
                 }
 
                 // Wait for bg thread termination and then close.
-
+                // The controls belong to the form's thread, so the waiting thread changes them
+                // through Invoke.
                 var applicationExitThread = new Thread(() =>
                     {
-                        Application.UseWaitCursor = true;
+                        Invoke(new MethodInvoker(() => Application.UseWaitCursor = true));
 
                         // IsBusy turns false only when completion is posted back to the UI thread,
                         // so this wait has to run on a separate thread; if nothing was running it
@@ -223,10 +229,13 @@ namespace SyviTec.GUIViewAndController.GUI.Forms
                         {
                         }
 
-                        Application.UseWaitCursor = false;
+                        Invoke(new MethodInvoker(() =>
+                        {
+                            Application.UseWaitCursor = false;
 
-                        commonProgressBar.Value = 0;
-                        Application.Exit();
+                            commonProgressBar.Value = 0;
+                            Application.Exit();
+                        }));
                     }
                 );
 
@@ -588,7 +597,7 @@ namespace SyviTec.GUIViewAndController.GUI.Forms
 
                 _logger.WriteDebug("Loaded font name is \"{0}\"", _privateFontCollection.Families.Last().Name);
 
-                Marshal.FreeCoTaskMem(fontMemoryPointer);
+                _fontMemoryPointer = fontMemoryPointer;
 
             }
             catch (Exception exception)
