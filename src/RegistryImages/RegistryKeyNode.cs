@@ -88,6 +88,14 @@ namespace SyviTec.RegistryImages
                 added.AddValueRange(childKeyNode.Values, addFlag, removeFlag);
             }
 
+            if (recurcive)
+            {
+                foreach (var subKey in childKeyNode.SubKeys)
+                {
+                    AddChildKey(subKey, removeFlag, addFlag, true, withValues);
+                }
+            }
+
             return added;
         }
 
@@ -157,9 +165,7 @@ namespace SyviTec.RegistryImages
                 regImage = parent.KeyName + RegPathKeySeparator + regImage;
             }
 
-            // The path is upper-cased, so lookups made with it only match names stored in upper
-            // case.
-            return string.Format("[{0}]", regImage).ToUpper(CultureInfo.InvariantCulture);
+            return string.Format("[{0}]", regImage);
         }
 
         public RegistryValueNode GetValueNodeByName(string name)
@@ -249,14 +255,13 @@ namespace SyviTec.RegistryImages
             {
                 // Find returns a match only on the last segment; otherwise it keeps descending.
                 if (action == RegImageAction.Find)
-                    if (currentKey == keys.Last())
+                    if (keys.Length == 1)
                         return currentParent._subKeys[currentKey];
 
 
-                if (action == RegImageAction.Remove)
+                if (action == RegImageAction.Remove && keys.Length == 1)
                 {
-                    // Remove drops the first existing segment it meets, so it is meant for direct
-                    // children.
+                    // Remove drops the last segment of the path from its parent.
                     currentParent._subKeys.Remove(currentKey);
                     return currentParent;
                 }

@@ -21,17 +21,16 @@ namespace SyviTec.RegistryImages
         }
 
         /// <summary>
-        /// An unknown root name gives a null hive, and FindChild on it throws
-        /// NullReferenceException.
+        /// An unknown root name gives a null hive, so the key is reported as not found.
         /// </summary>
         public RegistryKeyNode FindKeyNode(string keyPath)
         {
-            return GetHkeyForPath(keyPath).FindChild(keyPath);
+            return GetHkeyForPath(keyPath)?.FindChild(keyPath);
         }
 
         public RegistryKeyNode RemoveKeyNode(string keyPath)
         {
-            return GetHkeyForPath(keyPath).RemoveChild(keyPath);
+            return GetHkeyForPath(keyPath)?.RemoveChild(keyPath);
         }
 
         public RegistryKeyNode GetHkeyForPath(string keyPath)

@@ -20,7 +20,7 @@ namespace SyviTec.RegistryImages
         /// <summary>
         /// Последний разобранный ключ реестра.
         /// </summary>
-        private static RegistryKeyNode _lastRegKey;
+        private RegistryKeyNode _lastRegKey;
 
         /// <summary>
         /// Символ конца многострочного бинарного значения реестра.
@@ -105,7 +105,7 @@ namespace SyviTec.RegistryImages
         /// A key line becomes the target for the value lines after it. A value line before any key
         /// line throws.
         /// </summary>
-        private static void ParseLine(RegistryTreeImage image, string line)
+        private void ParseLine(RegistryTreeImage image, string line)
         {
             if (!RegistryKeyNode.IsRegistryKeyNodeImage(line) && !RegistryValueNode.IsRegistryValue(line)) throw new ArgumentException(string.Format("Registry image contains invalid line: \"{0}\".", line));
 

@@ -27,7 +27,7 @@ namespace SyviTec.RegistryImages
             // The parent folder is created when it is missing. WriteAllLines then overwrites any
             // existing file.
             var dir = Path.GetDirectoryName(FileName);
-            if (dir != null && !Directory.Exists(dir)) Directory.CreateDirectory(dir);
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir)) Directory.CreateDirectory(dir);
 
             // The same text exporter is reused, and its Text is replaced on every export.
             _textExporter.ExportRegistryTreeImage(image);

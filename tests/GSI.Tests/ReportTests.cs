@@ -63,9 +63,31 @@ namespace GSI.Tests
         [Theory]
         [InlineData(@"[HKEY_NOWHERE\Software]", typeof(InvalidOperationException))]
         [InlineData("not a registry line", typeof(ArgumentException))]
+        [InlineData("\"Name\"=\"value\"", typeof(InvalidOperationException))]
         public void ImportRejectsInvalidImages(string line, Type error)
         {
+            Import(@"[HKEY_LOCAL_MACHINE\Software\GsiTest]");
+
             Assert.IsType(error, Record.Exception(() => Import(line)));
+        }
+
+        [Fact]
+        public void KeyTreeFindsCopiesAndRemovesKeysByTheirWholePath()
+        {
+            var tree = new RegistryKeyNode("HKEY_CURRENT_USER");
+            var deep = tree.AddChildKey(@"[HKEY_CURRENT_USER\Software\GsiTest\Deep]");
+            tree.AddChildKey(@"[HKEY_CURRENT_USER\Software\Other]");
+
+            Assert.Same(deep, tree.FindChild(deep));
+
+            var copy = new RegistryKeyNode("HKEY_CURRENT_USER");
+            copy.AddChildKey(tree.FindChild(@"[HKEY_CURRENT_USER\Software]"));
+            Assert.NotNull(copy.FindChild(@"[HKEY_CURRENT_USER\Software\GsiTest\Deep]"));
+
+            tree.RemoveChild(@"[HKEY_CURRENT_USER\Software\GsiTest\Deep]");
+            Assert.Null(tree.FindChild(@"[HKEY_CURRENT_USER\Software\GsiTest\Deep]"));
+            Assert.NotNull(tree.FindChild(@"[HKEY_CURRENT_USER\Software\GsiTest]"));
+            Assert.NotNull(tree.FindChild(@"[HKEY_CURRENT_USER\Software\Other]"));
         }
 
         [Fact]
@@ -75,11 +97,12 @@ namespace GSI.Tests
                 "\"Removed\"=dword:00000001", @"[HKEY_CURRENT_USER\Software\GsiTest\Gone]");
             var after = Import(@"[HKEY_CURRENT_USER\Software\GsiTest]", "\"Kept\"=\"same\"", "\"Changed\"=\"new\"",
                 "\"Added\"=\"x\"", @"[HKEY_CURRENT_USER\Software\GsiTest\New]");
-            var exporter = new RegistryTreeImageToTextExporter();
+            var file = "gsi-difference-" + Guid.NewGuid().ToString("N") + ".txt";
 
-            exporter.ExportRegistryTreeImage(RegistrtryDifference.GetTreeDifference(before, after));
+            new RegistryTreeImageToFileExporter(file).ExportRegistryTreeImage(RegistrtryDifference.GetTreeDifference(before, after));
 
-            var text = exporter.Text.Select(line => line.Trim()).ToList();
+            var text = File.ReadAllLines(file).Select(line => line.Trim()).ToList();
+            File.Delete(file);
             Assert.Contains("[CHANGE] \"CHANGED\"=\"NEW\" (OLD)", text);
             Assert.Contains("[REMOVE] \"REMOVED\"=DWORD:00000001", text);
             Assert.Contains("[ADD] \"ADDED\"=\"X\"", text);
