@@ -34,10 +34,10 @@ namespace SyviTec.Model.CommonUtilites
         /// instead of UTF-8.
         /// </summary>
         public static readonly Encoding OemEncoding =
-            Encoding.GetEncoding(Convert.ToInt32(Kernell32.GetOEMCP()));
+            Encoding.GetEncoding(Convert.ToInt32(Kernel32.GetOEMCP()));
 
         public static readonly Encoding AnsiEncoding =
-            Encoding.GetEncoding(Convert.ToInt32(Kernell32.GetACP()));
+            Encoding.GetEncoding(Convert.ToInt32(Kernel32.GetACP()));
 
         public CommandOutputRequestHelper(ILogger logger
             , IProcessRunUtils processRunUtils

@@ -32,9 +32,9 @@ namespace SyviTec.Model.Modules.NetworkDiagnostic
             _logger.WriteLog("Execute network diagnostics commands");
             // Console tools print in the OEM code page, so both pages are logged to help decode
             // mojibake in reports.
-            var ansiEnc = Encoding.GetEncoding(Convert.ToInt32(Kernell32.GetACP()));
+            var ansiEnc = Encoding.GetEncoding(Convert.ToInt32(Kernel32.GetACP()));
             _logger.WriteLog($@"ANSI code page: {ansiEnc.CodePage}, {ansiEnc.EncodingName}");
-            var oemEnc = Encoding.GetEncoding(Convert.ToInt32(Kernell32.GetOEMCP()));
+            var oemEnc = Encoding.GetEncoding(Convert.ToInt32(Kernel32.GetOEMCP()));
             _logger.WriteLog($@"OEM code page: { oemEnc.CodePage}, { oemEnc.EncodingName }");
             // A unique name keeps concurrent or repeated runs from reading a stale WFP state file.
             var tempFile = Path.Combine(CommonConstants.LocalTempPath, "wfpstate_" + Guid.NewGuid() + ".xml");

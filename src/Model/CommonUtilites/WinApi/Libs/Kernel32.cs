@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace SyviTec.Model.CommonUtilites.WinApi.Libs
 {
-    public static class Kernell32
+    public static class Kernel32
     {
         /// <summary>
         /// The system's OEM code page, used by console tools.
