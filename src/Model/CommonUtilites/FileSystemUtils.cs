@@ -208,11 +208,11 @@ namespace SyviTec.Model.CommonUtilites
         }
 
         /// <summary>
-        /// cNum is the index of the next path part to match. Reaching the end of the parts means
-        /// basePath matched every part and is added to the result. Errors are logged per branch, so
-        /// the other branches keep going.
+        /// partIndex is the index of the next path part to match. Reaching the end of the parts
+        /// means basePath matched every part and is added to the result. Errors are logged per
+        /// branch, so the other branches keep going.
         /// </summary>
-        private void InnerGetDirectoriesByPattern(string basePath, IList<string> pathParts, int cNum, List<string> resultDirs)
+        private void InnerGetDirectoriesByPattern(string basePath, IList<string> pathParts, int partIndex, List<string> resultDirs)
         {
             try
             {
@@ -221,16 +221,16 @@ namespace SyviTec.Model.CommonUtilites
                     _logger.WriteError("Path: '" + basePath + "' is not exist.");
                     return;
                 }
-                if (cNum == pathParts.Count)
+                if (partIndex == pathParts.Count)
                 {
                     resultDirs.Add(basePath);
                     return;
                 }
 
-                var dirs = Directory.GetDirectories(basePath, pathParts[cNum]);
+                var dirs = Directory.GetDirectories(basePath, pathParts[partIndex]);
                 foreach (var path in dirs)
                 {
-                    InnerGetDirectoriesByPattern(path, pathParts, cNum + 1, resultDirs);
+                    InnerGetDirectoriesByPattern(path, pathParts, partIndex + 1, resultDirs);
                 }
             }
             catch (Exception e)

@@ -32,7 +32,7 @@ namespace SyviTec.GUIViewAndController.GUI.Controls
 		/// <summary>
 		/// Selects the border colour in DrawBorder; starts Unpressed.
 		/// </summary>
-		private ControlState _contoState = ControlState.Unpressed;
+		private ControlState _controlState = ControlState.Unpressed;
 		private int _unpressedBorderWidth = 1;
 		private int _pressedBorderWidth = 1;
 		private int _mouseHoverBorderWidth = 1;
@@ -169,18 +169,18 @@ namespace SyviTec.GUIViewAndController.GUI.Controls
 					break;
 				}
 				case WmLButtonDown:
-					_contoState = ControlState.Pressed;
+					_controlState = ControlState.Pressed;
 					Invalidate();
 					break;
 				case WmMouseLeave:
-					_contoState = ControlState.Unpressed;
+					_controlState = ControlState.Unpressed;
 					Invalidate();
 					break;
 				// Any pointer movement counts as hover. After a click, moving the mouse switches
 				// the border from the pressed colour back to the hover colour.
 				case WmMouseMove:
 				case WmMouseHover:
-					_contoState = ControlState.MouseHover;
+					_controlState = ControlState.MouseHover;
 					Invalidate();
 					break;
 				// Typing makes the native control redraw its text, so a repaint is queued to
@@ -204,7 +204,7 @@ namespace SyviTec.GUIViewAndController.GUI.Controls
 		private void DrawBorder(Graphics g)
 		{
 			Pen borderPen;
-			switch (_contoState)
+			switch (_controlState)
 			{
 				case ControlState.Pressed:
 					borderPen = new Pen(PressedBorderColor);

@@ -68,13 +68,13 @@ namespace SyviTec.Model.CommonUtilites.AvpCom
                 {
                     continue;
                 }
-                var otherProfile = resultLine.Trim();
-                if (string.IsNullOrEmpty(otherProfile))
+                var profile = resultLine.Trim();
+                if (string.IsNullOrEmpty(profile))
                 {
                     continue;
                 }
                 
-                profiles.Add(resultLine.Trim());
+                profiles.Add(profile);
             }
             
             return profiles;

@@ -26,9 +26,9 @@ namespace SyviTec.Model.Modules.AvpComModules
         protected override void ExecuteAvpCommand(string avpComFileName, string productName)
         {
             var avpComHelper = new AvpComHelper(_logger, _processRunUtils, _filesystemUtils);
-            var profiles = avpComHelper.GetAvailableProfilesForAvpCommand(avpComFileName, AvpComOption, out bool success);
+            var profiles = avpComHelper.GetAvailableProfilesForAvpCommand(avpComFileName, AvpComOption, out bool isSupportedProfiles);
 
-            if (success)
+            if (isSupportedProfiles)
             {
                 // ToList makes the requests exactly once, so the starts, joins and appends below
                 // all work on the same objects.

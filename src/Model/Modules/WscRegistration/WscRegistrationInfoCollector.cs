@@ -58,30 +58,30 @@ namespace SyviTec.Model.Modules.WscRegistration
         {
             // Out-String is appended by the helper, so the value may carry trailing newlines that
             // must be trimmed before parsing.
-            var isWinServer = RunPowerShellScriptForStringResult("(Get-CimInstance -ClassName Win32_OperatingSystem).ProductType")?.Trim();
+            var productTypeText = RunPowerShellScriptForStringResult("(Get-CimInstance -ClassName Win32_OperatingSystem).ProductType")?.Trim();
             int productType = 0;
             // ProductType 1 is a workstation; 2 and 3 are server kinds. Unparseable or missing
             // output is treated as a workstation.
-            if (Int32.TryParse(isWinServer, out productType))
+            if (Int32.TryParse(productTypeText, out productType))
                 return (productType > 1);
 
             return false;
         }
 
         /// <summary>
-        /// Used for both queries despite the local variable's name; an empty result writes a
-        /// placeholder so each section is never blank.
+        /// Used for both queries; an empty result writes a placeholder so each section is never
+        /// blank.
         /// </summary>
         private void PutPsQueryResultToLogFile(string script)
         {
-            var firewallInfo = RunPowerShellScriptForStringResult(script);
+            var queryResult = RunPowerShellScriptForStringResult(script);
 
-            if (string.IsNullOrEmpty(firewallInfo))
+            if (string.IsNullOrEmpty(queryResult))
             {
                 AddLineToReport("<no data>");
                 return;
             }
-            File.AppendAllText(LogFilePath, firewallInfo, _fileEncoding);
+            File.AppendAllText(LogFilePath, queryResult, _fileEncoding);
         }
 
         private string RunPowerShellScriptForStringResult(string script)

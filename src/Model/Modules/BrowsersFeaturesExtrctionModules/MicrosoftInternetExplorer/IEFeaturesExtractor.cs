@@ -36,8 +36,8 @@ namespace SyviTec.Model.Modules.BrowsersFeaturesExtrctionModules.MicrosoftIntern
 
     	private void GetPrimaryHomePage()
     	{
-    		var registryKeyExists = _winRegistry.ValueExists(HKCU_IESettingsRegistryPath, StartPageRegistryValueName, Wow3264Redirection.WithRedirection);
-    		if (registryKeyExists)
+    		var registryValueExists = _winRegistry.ValueExists(HKCU_IESettingsRegistryPath, StartPageRegistryValueName, Wow3264Redirection.WithRedirection);
+    		if (registryValueExists)
     		{
 				WriteTextToHomepageFile("Primary start page:");
     			var primaryStartPage = (string)_winRegistry.GetValue(HKCU_IESettingsRegistryPath, StartPageRegistryValueName, Wow3264Redirection.WithRedirection);

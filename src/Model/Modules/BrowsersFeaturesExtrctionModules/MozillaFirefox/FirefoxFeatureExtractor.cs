@@ -12,7 +12,7 @@ namespace SyviTec.Model.Modules.BrowsersFeaturesExtrctionModules.MozillaFirefox
     public sealed class FirefoxFeatureExtractor : BrowserFeatureExtractionBase
     {
         private readonly IFileSystemUtils _fileSystemUtils;
-        private readonly List<FirefoxPreferencesJsParser> _innerPreferencesJsParserParsers = new List<FirefoxPreferencesJsParser>();
+        private readonly List<FirefoxPreferencesJsParser> _innerPreferencesJsParsers = new List<FirefoxPreferencesJsParser>();
 
         /// <summary>
         /// Profile files are found once, when the module is built. Profiles created later are not
@@ -30,7 +30,7 @@ namespace SyviTec.Model.Modules.BrowsersFeaturesExtrctionModules.MozillaFirefox
                     try
                     {
                         _logger.WriteDebug("Current file is \"{0}\"", prefeJsFile);
-                        _innerPreferencesJsParserParsers.Add(new FirefoxPreferencesJsParser(prefeJsFile));
+                        _innerPreferencesJsParsers.Add(new FirefoxPreferencesJsParser(prefeJsFile));
                     }
                     catch (FileNotFoundException e)
                     {
@@ -42,8 +42,8 @@ namespace SyviTec.Model.Modules.BrowsersFeaturesExtrctionModules.MozillaFirefox
 
     	protected override void ExtractHomePage()
     	{
-    	    var searchOptions = ExtractSearchOptions("browser.startup.homepage");
-			WriteTextToHomepageFile(searchOptions);
+    	    var homePages = ExtractUserPrefLines("browser.startup.homepage");
+			WriteTextToHomepageFile(homePages);
     	}
 
         private IEnumerable<string> GetPrefJsFiles()
@@ -53,7 +53,7 @@ namespace SyviTec.Model.Modules.BrowsersFeaturesExtrctionModules.MozillaFirefox
 
 		protected override void ExtactSearchOptions()
 		{
-            var searchOptions = ExtractSearchOptions("browser.search.selectedEngine");
+            var searchOptions = ExtractUserPrefLines("browser.search.selectedEngine");
             WriteTextToSearchOptionsFile(searchOptions);
 		}
         /// <summary>
@@ -61,10 +61,10 @@ namespace SyviTec.Model.Modules.BrowsersFeaturesExtrctionModules.MozillaFirefox
         /// an empty string when no profile has the option, and the write helpers then skip the
         /// file.
         /// </summary>
-        private string ExtractSearchOptions(string optionName)
+        private string ExtractUserPrefLines(string optionName)
         {
             var stringBuilder = new StringBuilder();
-            foreach (var firefoxPreferencesJsParser in _innerPreferencesJsParserParsers)
+            foreach (var firefoxPreferencesJsParser in _innerPreferencesJsParsers)
             {
                 _logger.WriteDebug("Parse file \"{0}\"", firefoxPreferencesJsParser.JSFileName);
                 string option;

@@ -50,13 +50,13 @@ namespace SyviTec.Model.Modules.FilesProcessingModules.FilesCollectionModules
                             .Where(logname => logname.StartsWith("Daldario"));
                     foreach (var eventLogName in filteredEventLogNames)
                     {
-                        WetApiExprotEventLog(eventLogName);
+                        WevtApiExportEventLog(eventLogName);
                     }
                 }
                 else
                 {
                     var eventLogName = GetEventLogFileName(eventLog);
-                    WetApiExprotEventLog(eventLogName);
+                    WevtApiExportEventLog(eventLogName);
                 }
             }
             else if(Environment.OSVersion.Version.Major == 5)
@@ -120,7 +120,7 @@ namespace SyviTec.Model.Modules.FilesProcessingModules.FilesCollectionModules
         /// Exports every event of the channel (query "*") to "&lt;name&gt;.evtx". A false return and
         /// a thrown exception are both logged, not rethrown.
         /// </summary>
-        private void WetApiExprotEventLog(string eventLogFileName)
+        private void WevtApiExportEventLog(string eventLogFileName)
         {
             try
             {
