@@ -6,7 +6,6 @@ using SyviTec.Model.CommonInterfaces;
 using SyviTec.Model.CommonUtilites.Logging;
 using SyviTec.Model.Exceptions;
 using SyviTec.Model.EventsSystem.EventArgs;
-using ICancelProvider = SyviTec.Model.ICancelProvider;
 
 namespace SyviTec.Model
 {
@@ -172,7 +171,7 @@ namespace SyviTec.Model
 
         private void RunAllModules(ICancelProvider cancelProvider)
         {
-            double modulesProgressInterval =
+            int modulesProgressInterval =
                 (100 - CommonProgressInitialValue) / (_modules.Count() + 1);
 
             CommonDataExtractionProgress = CommonProgressInitialValue;
@@ -184,11 +183,11 @@ namespace SyviTec.Model
                 {
                     _logger.WriteLog("Starting module: " + module.ModuleName);
                     CurrentActionName = module.ModuleName;
-                    RaiseProgressChanged(Convert.ToInt32(CommonDataExtractionProgress));
+                    RaiseProgressChanged(CommonDataExtractionProgress);
                     module.LogFileBasePath = _mGsiEnvironment.TempPath;
                     module.StartDataExtraction(cancelProvider);
                     _logger.WriteLog("Module \"" + module.ModuleName + "\" execution completed.");
-                    CommonDataExtractionProgress += Convert.ToInt32(modulesProgressInterval);
+                    CommonDataExtractionProgress += modulesProgressInterval;
 
                     if(cancelProvider != null && cancelProvider.IsCancelRequested)
                     {

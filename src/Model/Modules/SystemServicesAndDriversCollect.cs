@@ -29,8 +29,8 @@ namespace SyviTec.Model.Modules
 			// lists services and drivers in every state.
 			var commandExecutor = new CommandOutputRequestHelper(_logger, _processRunUtils, "sc", @"query state= all type= all", null, CommandOutputRequestHelper.OemEncoding, null, LogFilePath, "Enumerates all services & drivers:");
 			// The request runs before its output is appended to the file.
-			commandExecutor.MakeRequest(null);
-			commandExecutor.AppendOutputToFile(null, false, true, true, true, null, false);
+			commandExecutor.MakeRequest();
+			commandExecutor.AppendOutputToFile(addHeader: true, addCommand: true, addException: true);
 			setProgressValue(100);
 		}
 	}

@@ -589,9 +589,8 @@ namespace SyviTec.GUIViewAndController.GUI.Forms
                 // AddMemoryFont takes an unmanaged pointer, so the bytes are copied into a
                 // CoTaskMem block of the same length first.
                 var fontDataLength = fontBytes.Length;
-                var fontData = fontBytes;
                 var fontMemoryPointer = Marshal.AllocCoTaskMem(fontDataLength);
-                Marshal.Copy(fontData, 0, fontMemoryPointer, fontDataLength);
+                Marshal.Copy(fontBytes, 0, fontMemoryPointer, fontDataLength);
 
                 _privateFontCollection.AddMemoryFont(fontMemoryPointer, fontDataLength);
 

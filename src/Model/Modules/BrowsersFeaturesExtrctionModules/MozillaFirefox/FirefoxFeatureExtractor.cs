@@ -75,8 +75,7 @@ namespace SyviTec.Model.Modules.BrowsersFeaturesExtrctionModules.MozillaFirefox
                     stringBuilder.AppendFormat("{1}:\"{2}\" was extracted from this file: \"{0}\" ." + Environment.NewLine, firefoxPreferencesJsParser.JSFileName, optionName, option);
                 }
             }
-            string searchOptions = stringBuilder.ToString();
-            return searchOptions;
+            return stringBuilder.ToString();
         }
 
 		protected override void ExtractNonDefaultSettings()
