@@ -149,12 +149,12 @@ namespace SyviTec
 
         private static void ApplyComandLineArguments(IModulesConfiguration modulesConfig, AppArguments args)
         {
-            var avz = modulesConfig.GetModuleSettings("AvzLogsCollector");
+            var avz = modulesConfig.GetModuleSettings(CommonConstants.AvzLogCollectorName);
             // The "&=" keeps a module disabled when the settings file disabled it, whatever the
             // flags say.
             avz.Enabled &= args.RestrictedAvzLogsCollecting();
 
-            var winEvt = modulesConfig.GetModuleSettings("WinEvtCollector");
+            var winEvt = modulesConfig.GetModuleSettings(CommonConstants.WindowsEventsCollectorName);
             winEvt.Enabled &= args.RestrictedWinEvtLogsCollecting();
         }
 

@@ -43,7 +43,7 @@ namespace SyviTec.Model.Modules.NetworkDiagnostic
             {
                 new CommandOutputRequestHelper(_logger, _processRunUtils, "tracert", "activation-server.example",
                     header: "The tracert command to activation server result:", encoding: oemEnc),
-                new CommandOutputRequestHelper(_logger, _processRunUtils, "tracert", "update-source.example",
+                new CommandOutputRequestHelper(_logger, _processRunUtils, "tracert", Urls.DaldarioPublicUpdateSource,
                     header: "The tracert command to Daldario Public update source result:", encoding: oemEnc),
                 new CommandOutputRequestHelper(_logger, _processRunUtils, "ipconfig", "/all", 
                     header: "The ipconfig /all command result:", encoding: oemEnc),
